@@ -93,15 +93,13 @@ namespace NPOIReport
                     {
                         sheetRow = sheet.CreateRow(dataPos.Y + d);
                     }
-                    // The loop starts at column dataPos.X and reads row[i] by that same index, so
-                    // table column i lands in sheet column i; columns left of the data area are
-                    // skipped and the area ends at the table's column count.
-                    for (int i = dataPos.X; i < row.ItemArray.Length; i++)
+                    // Table column i lands in sheet column dataPos.X + i.
+                    for (int i = 0; i < row.ItemArray.Length; i++)
                     {
-                        ICell cell = sheetRow.GetCell(i);
+                        ICell cell = sheetRow.GetCell(dataPos.X + i);
                         if (cell == null)
                         {
-                            cell = sheetRow.CreateCell(i);
+                            cell = sheetRow.CreateCell(dataPos.X + i);
                         }
                         cell.SetCellValue(row[i].ToString());
                     }
