@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Data;
 using System.Drawing;
@@ -49,7 +50,7 @@ namespace NPOIReport.Tests
             return table;
         }
 
-        private HSSFWorkbook Generate(System.Func<NPOIReporter, bool> call, params string[] sheetNames)
+        private HSSFWorkbook Generate(Func<NPOIReporter, bool> call, params string[] sheetNames)
         {
             string output = Path.Combine(_dir, "report.xls");
             Assert.True(call(new NPOIReporter(MakeTemplate(sheetNames), output)));
