@@ -23,8 +23,10 @@ namespace NPOIReport
         }
         private void InitializeWorkbook()
         {
-            FileStream file = new FileStream(_templateFileName, FileMode.Open, FileAccess.Read);
-            _workbook = new HSSFWorkbook(file);
+            using (FileStream file = new FileStream(_templateFileName, FileMode.Open, FileAccess.Read))
+            {
+                _workbook = new HSSFWorkbook(file);
+            }
 
             // These properties replace whatever summary information the template carried.
             DocumentSummaryInformation dsi = PropertySetFactory.CreateDocumentSummaryInformation();
@@ -37,16 +39,18 @@ namespace NPOIReport
         }
         private void WriteToFile()
         {
-            FileStream file = new FileStream(_saveFileName, FileMode.Create);
-            _workbook.Write(file);
-            file.Close();
+            using (FileStream file = new FileStream(_saveFileName, FileMode.Create))
+            {
+                _workbook.Write(file);
+            }
         }
         public bool GeneratorReport(string sheetName, Hashtable values, DataTable data)
         {
             DataSet ds = new DataSet();
             // Renaming the table to the sheet name is what lets the layout find it by SheetName.
             data.TableName = sheetName;
-            ds.Tables.Add(data);
+            // A table that already belongs to a DataSet (as after an adapter fill) is added as a copy.
+            ds.Tables.Add(data.DataSet == null ? data : data.Copy());
             return GeneratorReport(values, ds);
         }
         public bool GeneratorReport(Hashtable values, DataSet data)

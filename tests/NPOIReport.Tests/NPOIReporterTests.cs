@@ -65,10 +65,16 @@ namespace NPOIReport.Tests
             return positions.Select(ReportSchema.GetPosition).Select(p => sheet.GetRow(p.Y).GetCell(p.X).StringCellValue).ToArray();
         }
 
-        [Fact]
-        public void OneTableFillsVariablesAndDataArea()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void OneTableFillsVariablesAndDataArea(bool inDataSet)
         {
             DataTable table = MakeTable("Other", new object[] { "apple", 3, 1.5 }, new object[] { "pear", 5, 2.25 });
+            if (inDataSet)
+            {
+                new DataSet().Tables.Add(table);
+            }
 
             HSSFWorkbook workbook = Generate(r => r.GeneratorReport("Report", _values, table), "Report");
 
