@@ -132,10 +132,9 @@ namespace NPOIReport
             if (pos.Length < 2) return p;
             // Only the first character is the column letter, so "A".."Z" map to 0..25 and
             // two-letter columns are not supported; "C5" gives X=2, Y=4.
-            char x = pos.ToUpper().ToCharArray()[0];
-            int xInt = (int)x;
-            if (xInt < 65) return p;
-            p.X = xInt - 65;
+            int xInt = pos.ToUpper()[0];
+            if (xInt < 'A') return p;
+            p.X = xInt - 'A';
             int yInt;
             // A non-numeric row part leaves yInt at 0, making Y become -1.
             int.TryParse(pos.Substring(1, pos.Length - 1), out yInt);
